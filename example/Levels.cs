@@ -190,7 +190,7 @@ public static class Levels
         ocean.AddComponent<Ocean>();
         Sound(Make("UnderWater", 0, 0, ocean.transform)).gameObject.AddComponent<UnderWater>();
 
-        Avatar player = Person<Avatar>("Player", 0, 20, "Player", feedback);
+        Avatar player = Person<Avatar>("Player", -175, 20, "Player", feedback);
         Speech(player.gameObject.AddComponent<TextGUIScript>());
         for (int i = 0; i < 15; i++)
         {

@@ -533,7 +533,7 @@ public class Avatar : MonoBehaviour
 		}
 		goingToShoot = false;
 		
-		if(ChargePossible && goingToCharge && controllingAvatar == null && HasControl && !DoomBringer.CivilizedMode)
+		if(ChargePossible && goingToCharge && !Charging && controllingAvatar == null && HasControl && !DoomBringer.CivilizedMode)
 		{
 			StartCoroutine(ChargeAvatar());
 		}
@@ -1015,8 +1015,8 @@ public class Avatar : MonoBehaviour
     
     private IEnumerator ChargeAvatar()
     {
-        // ProcessInput can start a new charge while the old one runs, since ChargePossible is back
-        // on after ChargeCooldown (0.5) but a charge lasts ChargeTime (2).
+        // ChargePossible is back on after ChargeCooldown (0.5) while a charge lasts ChargeTime (2),
+        // so ProcessInput only starts a charge when none runs.
         if(Charging)
         {
             throw new Exception("Cant charge multiple times at once");

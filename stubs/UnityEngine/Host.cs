@@ -77,6 +77,7 @@ namespace UnityEngine
                 if (!go.kept && go.transform.parent == null) DestroyNow(go);
             }
             Level = name;
+            Gui = new List<GuiElement>();
             if (LevelLoaded != null) LevelLoaded(name);
             if (!builders.TryGetValue(name, out Action build))
             {
