@@ -12,7 +12,9 @@ public class PlayerTests
         Host.Run(0.2f);
         DoomBringer.CivilizedMode = civilized;
         player = Play.Find<Avatar>("Player");
-        return (AIScript[])Object.FindObjectsOfType(typeof(AIScript));
+        var npcs = (AIScript[])Object.FindObjectsOfType(typeof(AIScript));
+        foreach (AIScript npc in npcs) Place(npc, npc.transform.position).trueSurvivability = 0;
+        return npcs;
     }
 
     private static void Hold(string button, float seconds)
