@@ -248,7 +248,7 @@ public static class Levels
         danger.fireDanger = !danger.gasDanger;
     }
 
-    private static Stairs Stair(string name, float x, float y)
+    public static Stairs Stair(string name, float x, float y)
     {
         GameObject go = Make(name, x, y, null, "Stairs");
         Box(go, 30, 40, true);

@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>Drives the example's levels as a player would.</summary>
 public static class Play
 {
-    public static void Start(string level)
+    /// <summary>Loads the level; setup runs on the laid-out level before its first frame.</summary>
+    public static void Start(string level, Action setup = null)
     {
         Levels.Register();
         Host.Reset(7);
@@ -13,6 +14,7 @@ public static class Play
         CharSelect.selectedSeed = -1;
         HighscoreList.Highscores.Clear();
         Host.LoadLevel(level);
+        if (setup != null) setup();
         Host.Frame(1 / 60f);
     }
 
