@@ -120,7 +120,7 @@ namespace UnityEngine
             FrameCount++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            foreach (MonoBehaviour b in Behaviours())
+            foreach (MonoBehaviour b in All<MonoBehaviour>())
             {
                 if (!b.started && Live(b))
                 {
@@ -128,7 +128,7 @@ namespace UnityEngine
                     Call(b, "Start", null);
                 }
             }
-            foreach (MonoBehaviour b in Behaviours())
+            foreach (MonoBehaviour b in All<MonoBehaviour>())
             {
                 if (b.started && Live(b)) Call(b, "Update", null);
             }
@@ -141,7 +141,7 @@ namespace UnityEngine
             }
             Triggers();
             pass = new List<GuiElement>();
-            foreach (MonoBehaviour b in Behaviours())
+            foreach (MonoBehaviour b in All<MonoBehaviour>())
             {
                 GUI.color = Color.white;
                 if (b.started && Live(b)) Call(b, "OnGUI", null);
@@ -208,14 +208,17 @@ namespace UnityEngine
             t.gameObject.kept = true;
         }
 
-        internal static List<Collider> Colliders()
+        internal static List<Collider> Colliders() { return All<Collider>(); }
+
+        /// <summary>Every component of that type on the world's objects, in creation order.</summary>
+        private static List<T> All<T>() where T : Component
         {
-            var found = new List<Collider>();
+            var found = new List<T>();
             foreach (GameObject go in Objects)
             {
                 foreach (Component c in go.components)
                 {
-                    if (c is Collider collider) found.Add(collider);
+                    if (c is T t) found.Add(t);
                 }
             }
             return found;
@@ -351,19 +354,6 @@ namespace UnityEngine
         }
 
         private static bool Live(Component c) { return !c.destroyed && !c.gameObject.destroyed; }
-
-        private static List<MonoBehaviour> Behaviours()
-        {
-            var found = new List<MonoBehaviour>();
-            foreach (GameObject go in Objects)
-            {
-                foreach (Component c in go.components)
-                {
-                    if (c is MonoBehaviour b) found.Add(b);
-                }
-            }
-            return found;
-        }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
