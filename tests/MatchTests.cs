@@ -51,6 +51,40 @@ public class MatchTests
         Assert.Empty(Host.Errors);
     }
 
+    [Fact]
+    public void EachRoundEndsAtItsDeathTollTheSeaRisesEveryOtherRoundAndEightyFourEndTheGame()
+    {
+        Play.Start("Ixrelor", () =>
+        {
+            foreach (GameObject npc in GameObject.FindGameObjectsWithTag("NPC")) Object.Destroy(npc);
+            Levels.Box(Levels.Make("Platform", 0, 560), 200, 10, false, -5);
+            GameObject.Find("Player").transform.position = new Vector3(0, 580, 0);
+        });
+        Ocean ocean = Play.Find<Ocean>("Ocean");
+        int[] tolls = { 12, 30, 40, 50, 59, 67, 74, 81, 84 };
+        float[] seas = { -450, -280, -280, -80, -80, 120, 120, 320, 320 };
+        Host.Run(26.1f);
+        for (int round = 0; round < tolls.Length; round++)
+        {
+            Assert.False(DoomBringer.CivilizedMode);
+            Assert.Equal(seas[round], ocean.TargetHeight);
+            string otherPattern = round < 4 ? "SteamValveGround2" : "SteamValveGround";
+            Assert.DoesNotContain(Dangers(), d => d.Activated && d.tag == otherPattern);
+            Avatar.NumDead = tolls[round] - 1;
+            Host.Run(0.1f);
+            Assert.False(DoomBringer.CivilizedMode);
+            Avatar.NumDead = tolls[round];
+            Host.Run(0.1f);
+            if (round == tolls.Length - 1) break;
+            Assert.True(DoomBringer.CivilizedMode);
+            Assert.DoesNotContain(Dangers(), d => d.Activated);
+            Host.Run(21.6f);
+        }
+        Assert.Equal("HighscoreScreen", Host.Level);
+        Assert.Equal(new[] { "YOU!!" }, HighscoreList.Highscores);
+        Assert.Empty(Host.Errors);
+    }
+
     public static Danger DangerOn(string deck, string tag) { return GameObject.Find(deck).transform.FindChild(tag).GetComponent<Danger>(); }
 
     [Fact]
