@@ -52,7 +52,7 @@ public static class Program
         string level = Host.Level;
         Host.Click(e.Rect.x + e.Rect.width / 2, e.Rect.y + e.Rect.height / 2);
         Host.Frame(1 / 60f);
-        if (Host.Level != level) Host.Frame(1 / 60f);
+        if (Host.Level != level) Host.Run(0.1f);
     }
 
     /// <summary>Prints the last GUI pass, the visible screen pictures and each drawn object.</summary>
