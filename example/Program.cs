@@ -24,7 +24,7 @@ public static class Program
             switch (words[0])
             {
                 case "wait": Host.Run(Number(rest)); break;
-                case "click": Click(rest); break;
+                case "click": if (!Click(rest)) Console.WriteLine("nothing to click shows \"" + rest + "\""); break;
                 case "type": Host.Type(rest); Host.Frame(1 / 60f); break;
                 case "press": Host.SetButton(rest, true); break;
                 case "release": Host.SetButton(rest, false); break;
@@ -40,19 +40,19 @@ public static class Program
 
     private static float Number(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
 
-    /// <summary>Clicks the centre of the visible button, grid cell or text field showing the text.</summary>
-    private static void Click(string text)
+    /// <summary>
+    /// Clicks the centre of the visible button, grid cell or text field showing the text and runs a
+    /// frame (a tenth of a second when that loads a level); false when nothing shows it.
+    /// </summary>
+    public static bool Click(string text)
     {
         GuiElement e = Host.Gui.FindLast(g => g.Text == text && g.Alpha > 0.01f && g.Kind != "text" && g.Kind != "label" && g.Kind != "texture");
-        if (e == null)
-        {
-            Console.WriteLine("nothing to click shows \"" + text + "\"");
-            return;
-        }
+        if (e == null) return false;
         string level = Host.Level;
         Host.Click(e.Rect.x + e.Rect.width / 2, e.Rect.y + e.Rect.height / 2);
         Host.Frame(1 / 60f);
         if (Host.Level != level) Host.Run(0.1f);
+        return true;
     }
 
     /// <summary>Prints the last GUI pass, the visible screen pictures and each drawn object.</summary>

@@ -18,15 +18,10 @@ public static class Play
         Host.Frame(1 / 60f);
     }
 
-    /// <summary>Clicks the centre of the visible button, grid cell or field showing the text.</summary>
+    /// <summary>Clicks as the example's click command does.</summary>
     public static void Click(string text)
     {
-        GuiElement e = Host.Gui.FindLast(g => g.Text == text && g.Alpha > 0.01f && g.Kind != "text" && g.Kind != "label");
-        if (e == null) throw new InvalidOperationException("nothing visible shows " + text);
-        string level = Host.Level;
-        Host.Click(e.Rect.x + e.Rect.width / 2, e.Rect.y + e.Rect.height / 2);
-        Host.Frame(1 / 60f);
-        if (Host.Level != level) Host.Frame(1 / 60f);
+        if (!Program.Click(text)) throw new InvalidOperationException("nothing visible shows " + text);
     }
 
     public static bool Shows(string text) { return Host.Gui.Exists(g => g.Text == text && g.Alpha > 0.01f); }

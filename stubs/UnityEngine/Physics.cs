@@ -15,11 +15,11 @@ namespace UnityEngine
         {
             a.Bounds(out Vector3 amin, out Vector3 amax);
             b.Bounds(out Vector3 bmin, out Vector3 bmax);
-            return Apart(amin.x, amax.x, bmin.x, bmax.x) && Apart(amin.y, amax.y, bmin.y, bmax.y) && Apart(amin.z, amax.z, bmin.z, bmax.z);
+            return Overlaps(amin.x, amax.x, bmin.x, bmax.x) && Overlaps(amin.y, amax.y, bmin.y, bmax.y) && Overlaps(amin.z, amax.z, bmin.z, bmax.z);
         }
 
         /// <summary>True when the two spans overlap by more than a hair.</summary>
-        internal static bool Apart(float min, float max, float otherMin, float otherMax)
+        internal static bool Overlaps(float min, float max, float otherMin, float otherMax)
         {
             return min < otherMax - 1e-3f && max > otherMin + 1e-3f;
         }
@@ -80,7 +80,7 @@ namespace UnityEngine
             {
                 s.Bounds(out Vector3 smin, out Vector3 smax);
                 int a = (axis + 1) % 3, b = (axis + 2) % 3;
-                if (!Apart(At(min, a), At(max, a), At(smin, a), At(smax, a)) || !Apart(At(min, b), At(max, b), At(smin, b), At(smax, b))) continue;
+                if (!Overlaps(At(min, a), At(max, a), At(smin, a), At(smax, a)) || !Overlaps(At(min, b), At(max, b), At(smin, b), At(smax, b))) continue;
                 if (d > 0 && At(smin, axis) >= At(max, axis) - 1e-3f && At(max, axis) + d > At(smin, axis))
                 {
                     d = Math.Max(0, At(smin, axis) - At(max, axis));
