@@ -749,9 +749,9 @@ public class Avatar : MonoBehaviour
             // Find the closest avatar
             foreach(Collider otherCollider in colliders)
             {
-                // Multiplying by FacingDirection makes avatars behind negative so they are
-                // skipped; the distance is between centres, not along x alone.
-                float distance = Vector3.Distance(transform.position, otherCollider.gameObject.transform.position) * FacingDirection.x;
+                // Signing by the other's side times FacingDirection makes avatars behind negative so
+                // they are skipped; the distance is between centres, not along x alone.
+                float distance = Vector3.Distance(transform.position, otherCollider.gameObject.transform.position) * FacingDirection.x * Mathf.Sign(otherCollider.gameObject.transform.position.x - transform.position.x);
                 
                 Avatar otherAvatar = otherCollider.GetComponent<Avatar>();
                 // collider is this component's own collider, which keeps the avatar from selecting
@@ -822,7 +822,7 @@ public class Avatar : MonoBehaviour
             // Find the closest avatar
             foreach(Collider otherCollider in colliders)
             {
-                float distance = Vector3.Distance(transform.position, otherCollider.gameObject.transform.position);
+                float distance = Vector3.Distance(transform.position + new Vector3(FacingDirection.x * LynchCrosshairRange, 0, 0), otherCollider.gameObject.transform.position);
                 
                 Avatar otherAvatar = otherCollider.GetComponent<Avatar>();
                 
@@ -835,8 +835,7 @@ public class Avatar : MonoBehaviour
             }
         }
         
-        // Because minDistance is measured from the lyncher, a target inside the sphere but further
-        // than LynchRange from the lyncher is rejected.
+        // minDistance is measured from the crosshair's point, the centre of the search sphere.
         if(lynchedAvatar != null && minDistance <= LynchRange)
         {
             StartAbilityCooldown(0,(bool v) => {LynchPossible = v;},LynchCooldown);

@@ -122,16 +122,20 @@ public class PlayerTests
     }
 
     [Fact]
-    public void PushTripsTheOneInFrontButNotInCivilizedMode()
+    public void PushTripsTheOneInFrontFacingLeftButNotInCivilizedMode()
     {
         AIScript[] npcs = Start(Avatar.AbilityType.Thrower, true);
-        AIScript npc = InFront(npcs, 20);
+        Host.SetAxis("Horizontal", -1);
+        Host.Frame(1 / 60f);
+        Host.SetAxis("Horizontal", 0);
+        Host.Run(0.2f);
+        AIScript npc = InFront(npcs, -5), behind = Place(npcs[6], player.transform.position + new Vector3(12, 0, 0));
         Hold("Push", 0.05f);
         Assert.True(npc.HasControl);
         DoomBringer.CivilizedMode = false;
-        npc.transform.position = player.transform.position + new Vector3(20, 0, 0);
         Hold("Push", 0.05f);
         Assert.False(npc.HasControl);
+        Assert.True(behind.HasControl);
         Assert.Equal(89, npc.transform.eulerAngles.z);
         Assert.Contains("Trip", Host.Sounds);
         Assert.True(HUD.Cooldowns[1] < 1);
@@ -142,7 +146,8 @@ public class PlayerTests
     {
         AIScript[] npcs = Start(Avatar.AbilityType.Charger, false);
         AIScript npc = InFront(npcs, 25);
-        Hold("Charge", 0.05f);
+        Host.SetButton("Charge", true);
+        Host.Run(0.05f);
         Assert.Contains("charge 1", Host.Sounds);
         Host.Run(0.1f);
         Assert.False(npc.HasControl);
@@ -154,8 +159,10 @@ public class PlayerTests
             bounced = !player.HasControl;
         }
         Assert.True(bounced && player.transform.position.x > 450);
+        Host.SetButton("Charge", false);
         Host.Run(1);
         Assert.True(player.HasControl && player.transform.position.x < 480);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
@@ -165,7 +172,7 @@ public class PlayerTests
         player.LynchChance = 1;
         Host.Frame(1 / 60f);
         Assert.Contains(Host.Gui, e => e.Text == "crosshair");
-        AIScript target = InFront(npcs, 45);
+        AIScript target = InFront(npcs, 100);
         Place(npcs[6], target.transform.position + new Vector3(30, 0, 0));
         Place(npcs[8], target.transform.position + new Vector3(-60, 0, 0));
         Host.Run(0.1f);

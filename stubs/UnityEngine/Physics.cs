@@ -153,7 +153,8 @@ namespace UnityEngine
             }).ToArray();
         }
 
-        /// <summary>Every box (grown by radius) that the ray meets within distance, triggers too, unsorted.</summary>
+        /// <summary>Every box (grown by radius) that the ray meets within distance, triggers too, unsorted;
+        /// a ray (radius 0) does not meet a box it starts inside.</summary>
         private static RaycastHit[] Cast(Vector3 origin, float radius, Vector3 direction, float distance, int layerMask)
         {
             Vector3 d = direction.normalized;
@@ -162,6 +163,7 @@ namespace UnityEngine
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 c.Bounds(out Vector3 min, out Vector3 max);
+                if (radius == 0 && origin.x > min.x && origin.x < max.x && origin.y > min.y && origin.y < max.y && origin.z > min.z && origin.z < max.z) continue;
                 Vector3 grow = new Vector3(radius, radius, radius);
                 if (Enter(origin, d, min - grow, max + grow, distance, out float t)) hits.Add(new RaycastHit { collider = c, distance = t });
             }
