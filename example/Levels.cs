@@ -7,6 +7,13 @@ public static class Levels
     private static readonly Texture2D part = Blank("part");
     private static readonly Font font = new Font { name = "font" };
 
+    /// <summary>Between decks: each rise of the sea (-280, -80, 120, 320) floods one more deck and
+    /// leaves the top deck dry.</summary>
+    private const float Gap = 165;
+
+    /// <summary>The height of deck 1..5's floor.</summary>
+    public static float Floor(int deck) { return (deck - 3) * Gap; }
+
     public static void Register()
     {
         Host.Register("NewMenu", NewMenuLevel);
@@ -15,6 +22,7 @@ public static class Levels
         Host.Register("CreditsScreen", CreditsLevel);
         Host.Register("Ixrelor", IxrelorLevel);
         Host.Register("HighscoreScreen", () => { MainCamera(null, 100); Make("Highscores", 0, 0).AddComponent<Highscores>().myFont = font; });
+        Host.Register("CharacterSelection", CharacterSelectionLevel);
     }
 
     public static Texture2D Blank(string name) { return new Texture2D(64, 64, TextureFormat.ARGB32, false) { name = name }; }
@@ -77,6 +85,7 @@ public static class Levels
         controller.height = 40;
         controller.radius = 10;
         go.AddComponent<AudioSource>();
+        go.AddComponent<Rigidbody>();
         T avatar = go.AddComponent<T>();
         avatar.ThrowFeedbackParticle = feedback;
         avatar.crosshairTex = Blank("crosshair");
@@ -152,7 +161,17 @@ public static class Levels
         roll.AddComponent<credits1>();
     }
 
-    /// <summary>Five decks 150 apart, stairs between neighbours, hazards on each deck, fifteen passengers.</summary>
+    /// <summary>A row of three crew sprites, each under its seed field, and one Randomize for all.</summary>
+    private static void CharacterSelectionLevel()
+    {
+        MainCamera(null, 100);
+        GameObject crew = Make("CharacterRandomizer", 0, 0);
+        crew.AddComponent<CharacterRandomizer>();
+        for (int i = 0; i < 3; i++) Dude(Make("Character" + (i + 1), -100 + i * 100, 0, crew.transform)).gameObject.AddComponent<CharacterSelection>();
+    }
+
+    /// <summary>Five decks (the top one open at both ends), stairs between neighbours and a
+    /// second pair between decks 4 and 5, hazards on each deck, a steam vent, ninety passengers.</summary>
     private static void IxrelorLevel()
     {
         GameObject feedback = Make("ThrowFeedbackParticle", 0, 0);
@@ -163,11 +182,14 @@ public static class Levels
         var stairs = new Stairs[5];
         for (int i = 0; i < 5; i++)
         {
-            float y = -300 + i * 150;
+            float y = Floor(i + 1);
             GameObject deck = Make("Deck" + (i + 1), 0, y, null, "Deck");
             Box(deck, 1000, 10, false, -5);
-            Box(Make("Wall", -510, 70, deck.transform), 20, 140, false);
-            Box(Make("Wall", 510, 70, deck.transform), 20, 140, false);
+            if (i < 4)
+            {
+                Box(Make("Wall", -510, (Gap - 10) / 2, deck.transform), 20, Gap - 10, false);
+                Box(Make("Wall", 510, (Gap - 10) / 2, deck.transform), 20, Gap - 10, false);
+            }
             Danger(deck, "Fire", -250, false);
             Danger(deck, "FireRoof", 250, true);
             Danger(deck, "SteamValveGround", -100, false);
@@ -177,11 +199,12 @@ public static class Levels
             bait.weight = 1;
             bait.width = 800;
             if (i == 0) continue;
-            float x = i % 2 == 1 ? 420 : -420;
-            Stairs down = Stair("Stairs" + i + "up", x, y - 130), up = Stair("Stairs" + (i + 1) + "down", x, y + 20);
-            down.EndPoint = up;
-            up.EndPoint = down;
+            StairPair("Stairs" + i + "up", "Stairs" + (i + 1) + "down", i % 2 == 1 ? 420 : -420, y);
         }
+        StairPair("Stairs4upRight", "Stairs5downRight", 460, Floor(5));
+        GameObject vent = Make("Steam", -470, Floor(1) + 20);
+        vent.AddComponent<ParticleSystem>();
+        vent.AddComponent<Steam>().SteamActive = true;
         GameObject door = Make("HidingPlace_Door", -350, 20);
         Box(door, 30, 40, true);
         door.AddComponent<HidingPlace_Door>();
@@ -192,9 +215,11 @@ public static class Levels
 
         Avatar player = Person<Avatar>("Player", -175, 20, "Player", feedback);
         Speech(player.gameObject.AddComponent<TextGUIScript>());
-        for (int i = 0; i < 15; i++)
+        for (int i = 0; i < 90; i++)
         {
-            AIScript npc = Person<AIScript>("Passenger", -300 + i % 3 * 250, -280 + i / 3 * 150, "NPC", feedback);
+            // Eighteen a deck; deck 3's row leaves its left end (the player, the door) clear.
+            float x = i / 18 == 2 ? -100 + i % 18 * 28 : -373 + i % 18 * 44;
+            AIScript npc = Person<AIScript>("Passenger", x, Floor(i / 18 + 1) + 20, "NPC", feedback);
             npc.gameObject.AddComponent<AIText>();
             Speech(npc.GetComponent<TextGUIScript>());
         }
@@ -213,17 +238,19 @@ public static class Levels
         MainCamera(Make("CameraRig", 0, 0).transform, 200);
 
         Sound(Make("BirdSong", 0, 0, null, "Bird")).gameObject.AddComponent<MusicOverseer>();
-        GameObject birds = Make("Birds", 0, 320);
+        GameObject birds = Make("Birds", 0, Floor(5) + 20);
         Box(birds, 1000, 60, true);
         birds.AddComponent<Birds>();
         GameObject music = Make("Music", 0, 0, null, "Music");
         Sound(music).gameObject.AddComponent<MusicOverseer>();
-        GameObject zone = Make("MusicZone", 0, 170, music.transform);
+        GameObject zone = Make("MusicZone", 0, Floor(4) + 20, music.transform);
         Box(zone, 600, 60, true);
         zone.AddComponent<Music>();
         Sound(Make("Chatter", 0, 0)).gameObject.AddComponent<Chatter>();
-        Sound(Make("HorizontalMusic", 0, -130)).gameObject.AddComponent<HorizontalMusic>();
-        Sound(Make("Accordeon", 300, 320)).gameObject.AddComponent<AccordeonSelection>();
+        Sound(Make("HorizontalMusic", 0, Floor(2) + 20)).gameObject.AddComponent<HorizontalMusic>();
+        AudioSource accordion = Sound(Make("Accordeon", 300, Floor(5) + 20));
+        accordion.volume = 1;
+        accordion.gameObject.AddComponent<AccordeonSelection>();
         GameObject kill = Make("KillTrigger", 0, -700);
         Box(kill, 3000, 100, true);
         kill.AddComponent<KillTrigger>();
@@ -233,6 +260,7 @@ public static class Levels
     {
         AudioSource source = go.AddComponent<AudioSource>();
         source.volume = 0;
+        source.loop = true;
         return source;
     }
 
@@ -248,7 +276,15 @@ public static class Levels
         danger.fireDanger = !danger.gasDanger;
     }
 
-    public static Stairs Stair(string name, float x, float y)
+    /// <summary>Stairs at x from the deck below to the deck at y, each the other's end point.</summary>
+    private static void StairPair(string downName, string upName, float x, float y)
+    {
+        Stairs down = Stair(downName, x, y - Gap + 20), up = Stair(upName, x, y + 20);
+        down.EndPoint = up;
+        up.EndPoint = down;
+    }
+
+    private static Stairs Stair(string name, float x, float y)
     {
         GameObject go = Make(name, x, y, null, "Stairs");
         Box(go, 30, 40, true);

@@ -55,7 +55,8 @@ public static class Program
         return true;
     }
 
-    /// <summary>Prints the last GUI pass, the visible screen pictures and each drawn object.</summary>
+    /// <summary>Prints the last GUI pass, the visible screen pictures, each drawn object and each
+    /// source that can be heard.</summary>
     private static void Look()
     {
         foreach (GuiElement e in Host.Gui)
@@ -81,6 +82,11 @@ public static class Program
             if (p.x < 0 || p.x > Screen.width || p.y < 0 || p.y > Screen.height) continue;
             seen.Add(root.gameObject);
             Console.WriteLine("object " + root.name + " at " + (int)p.x + "," + (int)(Screen.height - p.y));
+        }
+        foreach (GameObject go in Host.LiveObjects())
+        {
+            AudioSource source = go.GetComponent<AudioSource>();
+            if (source != null && source.volume > 0.01f && (source.loop || source.isPlaying)) Console.WriteLine("audio " + go.name + " " + source.volume.ToString("0.00", CultureInfo.InvariantCulture));
         }
     }
 }

@@ -14,6 +14,7 @@ public class iTween : MonoBehaviour
     {
         public float time, elapsed;
         public EaseType ease;
+        public string kind;
         public Action<float> apply;
         public Action done;
     }
@@ -46,13 +47,13 @@ public class iTween : MonoBehaviour
     {
         float from = Number(args, "from", 0), to = Number(args, "to", 0);
         string onupdate = (string)args["onupdate"];
-        Run(target, Number(args, "time", 1), Ease(args), k => target.SendMessage(onupdate, from + (to - from) * k, SendMessageOptions.RequireReceiver), null);
+        Run(target, null, Number(args, "time", 1), Ease(args), k => target.SendMessage(onupdate, from + (to - from) * k, SendMessageOptions.RequireReceiver), null);
     }
 
     public static void MoveTo(GameObject target, Vector3 position, float time)
     {
         Vector3 start = target.transform.position;
-        Run(target, time, EaseType.easeOutQuad, k => target.transform.position = start + (position - start) * k, null);
+        Run(target, "move", time, EaseType.easeOutQuad, k => target.transform.position = start + (position - start) * k, null);
     }
 
     /// <summary>Fades the target's GUITexture colour to "alpha".</summary>
@@ -60,7 +61,7 @@ public class iTween : MonoBehaviour
     {
         GUITexture texture = target.guiTexture;
         float from = texture.color.a, to = Number(args, "alpha", 0);
-        Run(target, Number(args, "time", 1), Ease(args), k => SetAlpha(texture, from + (to - from) * k), null);
+        Run(target, "fade", Number(args, "time", 1), Ease(args), k => SetAlpha(texture, from + (to - from) * k), null);
     }
 
     /// <summary>Brings the target's AudioSource to volume; the pitch is not modelled.</summary>
@@ -68,13 +69,13 @@ public class iTween : MonoBehaviour
     {
         AudioSource source = target.GetComponent<AudioSource>();
         float from = source.volume;
-        Run(target, time, EaseType.easeOutQuad, k => source.volume = from + (volume - from) * k, null);
+        Run(target, null, time, EaseType.easeOutQuad, k => source.volume = from + (volume - from) * k, null);
     }
 
     public static void ShakePosition(GameObject target, Vector3 amount, float time)
     {
         Vector3 rest = target.transform.localPosition;
-        Run(target, time, EaseType.easeInQuad, k =>
+        Run(target, null, time, EaseType.easeInQuad, k =>
         {
             Vector3 shake = new Vector3(amount.x * UnityEngine.Random.Range(-1f, 1f), amount.y * UnityEngine.Random.Range(-1f, 1f), amount.z * UnityEngine.Random.Range(-1f, 1f));
             target.transform.localPosition = k < 1 ? rest + shake : rest;
@@ -107,7 +108,7 @@ public class iTween : MonoBehaviour
         float from = texture.color.a, to = Number(args, "amount", 1);
         var target = args["oncompletetarget"] as GameObject;
         string oncomplete = args["oncomplete"] as string;
-        Run(texture.gameObject, Number(args, "time", 1), Ease(args), k => SetAlpha(texture, from + (to - from) * k), () =>
+        Run(texture.gameObject, "fade", Number(args, "time", 1), Ease(args), k => SetAlpha(texture, from + (to - from) * k), () =>
         {
             if (target != null && oncomplete != null) target.SendMessage(oncomplete);
         });
@@ -119,10 +120,12 @@ public class iTween : MonoBehaviour
         return current + (target - current) * speed * Time.deltaTime;
     }
 
-    private static void Run(GameObject target, float time, EaseType ease, Action<float> apply, Action done)
+    /// <summary>A tween of a kind (move, fade) replaces the target's running one of that kind.</summary>
+    private static void Run(GameObject target, string kind, float time, EaseType ease, Action<float> apply, Action done)
     {
         iTween runner = target.GetComponent<iTween>() ?? target.AddComponent<iTween>();
-        runner.tweens.Add(new Tween { time = time, ease = ease, apply = apply, done = done });
+        if (kind != null) runner.tweens.RemoveAll(t => t.kind == kind);
+        runner.tweens.Add(new Tween { time = time, ease = ease, kind = kind, apply = apply, done = done });
     }
 
     private static float Number(Hashtable args, string key, float fallback) { return args.ContainsKey(key) ? Convert.ToSingle(args[key]) : fallback; }

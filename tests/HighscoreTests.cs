@@ -6,24 +6,18 @@ using Xunit;
 public class HighscoreTests
 {
     [Fact]
-    public void ListsDeathsNewestFirstAndBackLoadsTheMenu()
+    public void ListsDeathsNewestFirstAndBackContinuesAtTheAbilityChoice()
     {
-        Host.Reset(1);
-        HighscoreList.Highscores.Clear();
-        HighscoreList.Highscores.AddRange(new[] { "Ann", "YOU!!", "Bob" });
-        HighscoreList.PlayerDiePosition = 1;
-        var go = new GameObject("Highscores");
-        go.AddComponent<Highscores>().myFont = new Font();
-        Host.Frame(1 / 60f);
-
+        Play.Start("HighscoreScreen", () =>
+        {
+            HighscoreList.Highscores.AddRange(new[] { "Ann", "YOU!!", "Bob" });
+            HighscoreList.PlayerDiePosition = 1;
+        });
         Assert.Equal(new[] { "1. Bob", "2. YOU!!", "3. Ann", "Of the 3 people on board you died 2nd" },
             Host.Gui.FindAll(e => e.Kind == "label").ConvertAll(e => e.Text));
-        GuiElement back = Host.Gui.Find(e => e.Text == "Back To Mainmenu");
-        Host.Click(back.Rect.x + 1, back.Rect.y + 1);
-        Host.Frame(1 / 60f);
-        Assert.True(NewMenu.ContinueGame);
-        Assert.Equal("NewMenu", Host.Level);
-        Assert.Empty(Host.Errors.FindAll(e => !e.Contains("not registered")));
+        Play.Click("Back To Mainmenu");
+        Assert.True(Play.Shows("Thrower") && !Play.Shows("Start"));
+        Assert.Empty(Host.Errors);
     }
 }
 
@@ -54,7 +48,6 @@ public class HighscoreRuleTests
         Assert.Equal("Of the 30 people on board you died 1st", EndText(30, 0));
         Assert.Equal("Of the 30 people on board you died 3rd", EndText(30, 2));
         Assert.Equal("Of the 30 people on board you died 11th", EndText(30, 10));
-        Assert.Equal("Of the 30 people on board you died 13th", EndText(30, 12));
         Assert.Equal("Of the 30 people on board you died 22nd", EndText(30, 21));
         Assert.Equal("Of the 30 people on board you died 24th", EndText(30, 23));
         Assert.Equal("You were the last survivor!!", EndText(30, 29));

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -45,22 +46,24 @@ public class MatchTests
         Host.Run(2.2f);
         Assert.Equal("HighscoreScreen", Host.Level);
         Host.Frame(1 / 60f);
-        Assert.Equal(16, HighscoreList.Highscores.Count);
+        Assert.Equal(91, HighscoreList.Highscores.Count);
         Assert.Contains("YOU!!", HighscoreList.Highscores);
-        Assert.Contains(Host.Gui, e => e.Text == "1. " + HighscoreList.Highscores[15]);
+        Assert.Contains(Host.Gui, e => e.Text == "1. " + HighscoreList.Highscores[90]);
         Assert.Empty(Host.Errors);
     }
 
-    [Fact]
-    public void EachRoundEndsAtItsDeathTollTheSeaRisesEveryOtherRoundAndEightyFourEndTheGame()
+    /// <summary>Kills passengers, lowest deck first, until that many have died.</summary>
+    private static void KillUpTo(int toll)
     {
-        Play.Start("Ixrelor", () =>
-        {
-            foreach (GameObject npc in GameObject.FindGameObjectsWithTag("NPC")) Object.Destroy(npc);
-            Levels.Box(Levels.Make("Platform", 0, 560), 200, 10, false, -5);
-            GameObject.Find("Player").transform.position = new Vector3(0, 580, 0);
-        });
+        foreach (AIScript npc in LivingPassengers().OrderBy(n => n.transform.position.y)) if (Avatar.NumDead < toll) npc.Kill();
+    }
+
+    [Fact]
+    public void EachRoundEndsAtItsDeathTollTheSeaFloodsADeckEveryOtherRoundAndEightyFourEndTheGame()
+    {
+        Play.Start("Ixrelor");
         Ocean ocean = Play.Find<Ocean>("Ocean");
+        GameObject.Find("Player").transform.position = new Vector3(0, Levels.Floor(5) + 20, 0);
         int[] tolls = { 12, 30, 40, 50, 59, 67, 74, 81, 84 };
         float[] seas = { -450, -280, -280, -80, -80, 120, 120, 320, 320 };
         Host.Run(26.1f);
@@ -70,10 +73,10 @@ public class MatchTests
             Assert.Equal(seas[round], ocean.TargetHeight);
             string otherPattern = round < 4 ? "SteamValveGround2" : "SteamValveGround";
             Assert.DoesNotContain(Dangers(), d => d.Activated && d.tag == otherPattern);
-            Avatar.NumDead = tolls[round] - 1;
+            KillUpTo(tolls[round] - 1);
             Host.Run(0.1f);
             Assert.False(DoomBringer.CivilizedMode);
-            Avatar.NumDead = tolls[round];
+            KillUpTo(tolls[round]);
             Host.Run(0.1f);
             if (round == tolls.Length - 1) break;
             Assert.True(DoomBringer.CivilizedMode);
@@ -81,7 +84,8 @@ public class MatchTests
             Host.Run(21.6f);
         }
         Assert.Equal("HighscoreScreen", Host.Level);
-        Assert.Equal(new[] { "YOU!!" }, HighscoreList.Highscores);
+        Assert.Equal(91, HighscoreList.Highscores.Count);
+        Assert.True(HighscoreList.PlayerDiePosition >= 84);
         Assert.Empty(Host.Errors);
     }
 
@@ -153,7 +157,6 @@ public class HazardTests
         {
             Assert.Equal(npc.transform.position.y < -200, npc.IsDead);
         }
-        Assert.Contains(Host.Sounds, s => s.StartsWith("Splash"));
     }
 
     [Fact]

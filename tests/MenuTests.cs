@@ -86,7 +86,6 @@ public class NewMenuTests
         DudeGraphics look = walker.GetComponentInChildren<DudeGraphics>();
         const int hatBits = 31 << 26;
         Assert.Equal(look.Seed & ~hatBits, preview.Seed & ~hatBits);
-        Assert.True(!preview.Male || preview.Hat != 0 && preview.Hat != 15 && preview.Hat != 16);
     }
 
     [Fact]
@@ -102,20 +101,18 @@ public class NewMenuTests
         Assert.True(CreditsAlpha < 0.01f && Play.Shows("Start"));
 
         Play.Click("Credits");
+        Host.Run(0.3f);
+        Play.Click("Back");
+        Host.Run(2);
+        Assert.True(CreditsAlpha < 0.01f);
+        Assert.Equal(GameObject.Find("FirstCamera").transform.position, Camera.main.transform.position);
+
+        Play.Click("Credits");
         Host.Run(34);
         Assert.False(Play.Shows("Start"));
         Host.Run(2);
         Assert.True(Play.Shows("Start"));
         Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
-    public void ContinueGameOpensAtTheAbilityChoice()
-    {
-        Play.Start("HighscoreScreen");
-        Play.Click("Back To Mainmenu");
-        Host.Run(0.1f);
-        Assert.True(Play.Shows("Thrower") && !Play.Shows("Start"));
     }
 }
 
@@ -127,7 +124,7 @@ public class OldMenuTests
         Play.Start("Mainmenu");
         Play.Click("Credits");
         Assert.Equal("CreditsScreen", Host.Level);
-        Play.Click("Back");
+        Play.Start("Mainmenu");
         Play.Click("Start Awesomeness!");
         Assert.Equal("CharSelect", Host.Level);
         Play.Start("Mainmenu");

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -20,30 +21,24 @@ public class PassengerTests
     [Fact]
     public void PassengersRouteByTheFewestThenShortestStairsToTheirGoal()
     {
-        Play.Start("Ixrelor", () =>
-        {
-            Stairs down = Levels.Stair("Extra down", -420, -280), up = Levels.Stair("Extra up", -420, -130);
-            down.EndPoint = up;
-            up.EndPoint = down;
-            BaitOnly(2, -300);
-        });
-        AIScript npc = npcs[0];
-        GameObject deck2 = GameObject.Find("Deck2");
-        for (int i = 0; i < 600 && npc.myDeck != deck2; i++) Host.Frame(1 / 60f);
-        Assert.Equal(deck2, npc.myDeck);
-        Assert.Equal(-420, npc.transform.position.x, 0);
+        Play.Start("Ixrelor", () => BaitOnly(5, 300));
+        AIScript npc = npcs[4 * 18 - 1];
+        GameObject deck5 = GameObject.Find("Deck5");
+        for (int i = 0; i < 600 && npc.myDeck != deck5; i++) Host.Frame(1 / 60f);
+        Assert.Equal(deck5, npc.myDeck);
+        Assert.Equal(460, npc.transform.position.x, 0);
 
         Host.Run(15);
-        Assert.True(npc.idle || Mathf.Abs(npc.transform.position.x + 300) < 20);
+        Assert.True(npc.idle || Mathf.Abs(npc.transform.position.x - 300) < 20);
         Assert.Empty(Host.Errors);
     }
 
     [Fact]
     public void PassengersStopBeforeAnActiveHazardAndGoOnWhenItStops()
     {
-        Play.Start("Ixrelor", () => BaitOnly(3, 300));
-        AIScript npc = npcs[6];
-        Danger steam = MatchTests.DangerOn("Deck3", "SteamValveGround");
+        Play.Start("Ixrelor", () => BaitOnly(2, 300));
+        AIScript npc = npcs[18];
+        Danger steam = MatchTests.DangerOn("Deck2", "SteamValveGround");
         steam.gameObject.SendMessage("Activate");
         Host.Run(10);
         Assert.InRange(npc.transform.position.x, -185, -165);
@@ -60,12 +55,13 @@ public class PassengerTests
         Host.Run(1.1f);
         DoomBringer.RouteToPlayerChance = 1;
         DoomBringer.CivilizedMode = false;
-        AIScript npc = npcs[8];
-        npc.trueSurvivability = 0;
+        foreach (AIScript n in npcs) n.trueSurvivability = 0;
         Host.Run(0.5f);
+        AIScript npc = System.Array.Find(npcs, n => n.toFollow != null && n.toFollow.name == "Player" && !n.idle);
         Assert.Equal(npc.MovementPanic, npc.MovementSpeedHorizontal);
-        Assert.Equal("Player", npc.toFollow.name);
-        Assert.True(npc.transform.position.x < 200 - 60);
+        float start = npc.transform.position.x;
+        Host.Run(0.5f);
+        Assert.True(Mathf.Abs(npc.transform.position.x - start) > 60);
     }
 }
 
@@ -134,5 +130,20 @@ public class DialogTextTests
 
         npc.Kill();
         Assert.Equal("Martha Kettleworth: \nI'll haunt the buffet.", npc.text.text);
+    }
+
+    [Fact]
+    public void PassengersDrawEachRecordOnceBeforeAnyRepeats()
+    {
+        Play.Start("Ixrelor");
+        var names = System.Array.ConvertAll((AIScript[])Object.FindObjectsOfType(typeof(AIScript)), npc => npc.naaaam);
+        // The shared pool may start part-used: after the first few draws each run of sixteen is every record once.
+        Assert.Contains(Enumerable.Range(0, 16), first => Runs(names, first).All(run => run.Distinct().Count() == run.Length));
+    }
+
+    private static System.Collections.Generic.IEnumerable<string[]> Runs(string[] names, int first)
+    {
+        yield return names.Take(first).ToArray();
+        for (int i = first; i < names.Length; i += 16) yield return names.Skip(i).Take(16).ToArray();
     }
 }

@@ -58,7 +58,7 @@ public class PlayerTests
         Hold("Step", 0.1f);
         Assert.False(player.HasControl);
         Host.Run(1);
-        Assert.Equal(-130, player.transform.position.y);
+        Assert.Equal(Levels.Floor(2) + 20, player.transform.position.y);
         Assert.True(player.HasControl);
         Assert.Contains("elevator arrive", Host.Sounds);
         Assert.Empty(Host.Errors);
@@ -80,12 +80,16 @@ public class PlayerTests
     }
 
     [Fact]
-    public void EnteringTheSeaSplashesOnce()
+    public void OffTheOpenTopDeckIntoTheSeaWithOneSplashAndTheKillTriggerBelow()
     {
         Start(Avatar.AbilityType.Thrower, true);
-        player.transform.position = new Vector3(0, -460, 0);
-        Host.Run(0.5f);
-        Assert.True(player.inOcean);
+        Play.Find<Ocean>("Ocean").TargetHeight = -280;
+        player.transform.position = new Vector3(470, Levels.Floor(5) + 20, 0);
+        Host.SetAxis("Horizontal", 1);
+        for (int i = 0; i < 600 && !player.inOcean; i++) Host.Frame(1 / 60f);
+        Assert.True(player.transform.position.x > 500 && !player.IsDead);
+        for (int i = 0; i < 600 && !player.IsDead; i++) Host.Frame(1 / 60f);
+        Assert.True(player.transform.position.y < -600);
         Assert.Single(Host.Sounds.FindAll(s => s.StartsWith("Splash")));
     }
 
@@ -114,10 +118,14 @@ public class PlayerTests
         Assert.True(held.transform.position.x > start + 50);
         bystander.transform.position = held.transform.position + new Vector3(30, 0, 0);
         Host.Run(0.1f);
+        GameObject puff = GameObject.Find("ThrowFeedbackParticle(Clone)");
+        Assert.True(puff != null);
         Assert.False(bystander.HasControl);
         Assert.True(bystander.transform.position.x > held.transform.position.x + 31);
         Host.Run(0.5f);
         Assert.Equal(1, HUD.Cooldowns[0], 1);
+        Host.Run(0.45f);
+        Assert.True(puff == null);
         Assert.Empty(Host.Errors);
     }
 

@@ -19,6 +19,8 @@ namespace UnityEngine
 
         public AudioClip clip;
         public float volume = 1;
+        /// <summary>Set by a level for a source that sounds all the time (its clip is not here).</summary>
+        public bool loop;
         public float dopplerLevel = 1;
         public float maxDistance = 500;
         public AudioRolloffMode rolloffMode;
