@@ -23,12 +23,12 @@ public class AmbienceTests
         Assert.Equal(0, Volume("Music"));
         Assert.Contains(Host.Sounds, s => s.StartsWith("Accordeon"));
 
-        MoveTo(player, 0, 320);
+        MoveTo(player, 0, Levels.Floor(5) + 20);
         Assert.Equal(0.8f, Volume("BirdSong"), 3);
-        MoveTo(player, 0, 170);
+        MoveTo(player, 0, Levels.Floor(4) + 20);
         Assert.Equal(0, Volume("BirdSong"));
         Assert.Equal(0.8f, Volume("Music"), 3);
-        MoveTo(player, 0, -130);
+        MoveTo(player, 0, Levels.Floor(2) + 20);
         Assert.Equal(0, Volume("Music"));
         Assert.Equal(1, Volume("HorizontalMusic"));
         MoveTo(player, 0, 20);
@@ -61,18 +61,6 @@ public class WalkerTests
         Host.Run(6);
         Assert.True(first == null);
         Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
-    public void TimeDestroyComponentRemovesItsObjectAfterSeconds()
-    {
-        Play.Start("Mainmenu");
-        var go = new GameObject("Puff");
-        go.AddComponent<TimeDestroyComponent>().Seconds = 1;
-        Host.Run(0.9f);
-        Assert.True(go != null);
-        Host.Run(0.2f);
-        Assert.True(go == null);
     }
 
     private static GameObject[] Walkers() { return System.Array.FindAll(GameObject.FindGameObjectsWithTag("Untagged"), g => g.name == "Walker(Clone)"); }

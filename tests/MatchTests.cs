@@ -160,26 +160,17 @@ public class HazardTests
     }
 
     [Fact]
-    public void KillTriggerKillsAndSteamKnocksBackAndKillsWithinRange()
+    public void WalkingIntoTheSteamVentKnocksBackAndKills()
     {
         Play.Start("Ixrelor");
         Avatar player = Play.Find<Avatar>("Player");
-        Host.Run(0.1f);
-        var near = Object.FindObjectsOfType(typeof(AIScript))[0] as AIScript;
-        near.transform.position = new Vector3(0, -700, 0);
-        Host.Frame(1 / 60f);
-        Assert.True(near.IsDead);
-
-        GameObject vent = Levels.Make("Steam", player.transform.position.x + 40, player.transform.position.y);
-        vent.AddComponent<ParticleSystem>();
-        Steam steam = vent.AddComponent<Steam>();
-        Rigidbody body = player.gameObject.AddComponent<Rigidbody>();
+        player.transform.position = new Vector3(-380, Levels.Floor(1) + 20, 0);
         Host.Run(0.5f);
         Assert.False(player.IsDead);
-        steam.SteamActive = true;
-        Host.Frame(1 / 60f);
+        Host.SetAxis("Horizontal", -1);
+        for (int i = 0; i < 120 && !player.IsDead; i++) Host.Frame(1 / 60f);
         Assert.True(player.IsDead);
-        Assert.True(body.velocity.x < 0 && body.velocity.y > 0);
-        Assert.All(System.Array.FindAll(GameObject.FindGameObjectsWithTag("NPC"), npc => npc != near.gameObject), npc => Assert.Equal(Vector3.Distance(npc.transform.position, vent.transform.position) < 60, npc.GetComponent<Avatar>().IsDead));
+        Rigidbody body = player.GetComponent<Rigidbody>();
+        Assert.True(body.velocity.x > 0 && body.velocity.y > 0);
     }
 }

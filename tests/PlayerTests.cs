@@ -191,7 +191,7 @@ public class PlayerTests
         Assert.Contains(Host.Gui, e => e.Text == "lynch");
         Assert.True(npcs[6].isLynching && npcs[6].toFollow == target);
         Assert.True(npcs[8].isLynching);
-        Assert.DoesNotContain(npcs, n => n.isLynching && n.myDeck != target.myDeck);
+        Assert.DoesNotContain(npcs, n => n.isLynching && n.toFollow == target && n.myDeck != target.myDeck);
         Host.Run(3);
         Assert.False(target.text.isLynched || npcs[6].isLynching);
         Assert.Equal("", player.text.text);

@@ -104,6 +104,7 @@ namespace UnityEngine
             {
                 t.gameObject.template = true;
                 Objects.Remove(t.gameObject);
+                colliders = null;
             }
             return go;
         }
@@ -152,7 +153,7 @@ namespace UnityEngine
             {
                 doomed.Remove(due);
                 if (due.Key is GameObject go) DestroyNow(go);
-                else if (due.Key is Component c) { c.destroyed = true; c.gameObject.components.Remove(c); }
+                else if (due.Key is Component c) { c.destroyed = true; c.gameObject.components.Remove(c); colliders = null; }
                 else due.Key.destroyed = true;
             }
             if (pendingLevel != null)
@@ -199,7 +200,7 @@ namespace UnityEngine
 
         internal static bool ClickedIn(Rect rect) { return click.HasValue && rect.Holds(click.Value); }
 
-        internal static void Register(GameObject go) { Objects.Add(go); }
+        internal static void Register(GameObject go) { Objects.Add(go); colliders = null; }
 
         internal static void Keep(Object target)
         {
@@ -208,7 +209,10 @@ namespace UnityEngine
             t.gameObject.kept = true;
         }
 
-        internal static List<Collider> Colliders() { return All<Collider>(); }
+        private static List<Collider> colliders;
+
+        /// <summary>The world's colliders, gathered again only after an object or component comes or goes.</summary>
+        internal static List<Collider> Colliders() { return colliders ?? (colliders = All<Collider>()); }
 
         /// <summary>Every component of that type on the world's objects, in creation order.</summary>
         private static List<T> All<T>() where T : Component
@@ -244,6 +248,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.owner = go;
             go.components.Add(c);
+            colliders = null;
             foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (f.GetValue(c) != null) continue;
@@ -312,6 +317,7 @@ namespace UnityEngine
                 var copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 copy.owner = go;
                 go.components.Add(copy);
+                colliders = null;
                 map[c] = copy;
             }
             foreach (Transform child in source.transform.children) CopyTree(child.gameObject, go.transform, map);
@@ -349,6 +355,7 @@ namespace UnityEngine
                 t.gameObject.destroyed = true;
                 foreach (Component c in t.gameObject.components) c.destroyed = true;
                 Objects.Remove(t.gameObject);
+                colliders = null;
             }
             if (go.transform.parentTransform != null) go.transform.parentTransform.children.Remove(go.transform);
         }
