@@ -25,9 +25,9 @@ public static class Levels
         Host.Register("CharacterSelection", CharacterSelectionLevel);
     }
 
-    public static Texture2D Blank(string name) { return new Texture2D(64, 64, TextureFormat.ARGB32, false) { name = name }; }
+    private static Texture2D Blank(string name) { return new Texture2D(64, 64, TextureFormat.ARGB32, false) { name = name }; }
 
-    public static GameObject Make(string name, float x, float y, Transform parent = null, string tag = "Untagged")
+    private static GameObject Make(string name, float x, float y, Transform parent = null, string tag = "Untagged")
     {
         var go = new GameObject(name) { tag = tag };
         go.transform.parent = parent;
@@ -35,7 +35,7 @@ public static class Levels
         return go;
     }
 
-    public static BoxCollider Box(GameObject go, float width, float height, bool trigger, float centerY = 0)
+    private static BoxCollider Box(GameObject go, float width, float height, bool trigger, float centerY = 0)
     {
         var box = go.AddComponent<BoxCollider>();
         box.size = new Vector3(width, height, 20);
@@ -63,7 +63,7 @@ public static class Levels
     }
 
     /// <summary>A crew sprite with a part for every index a seed can name, so seeds stay as they are.</summary>
-    public static DudeGraphics Dude(GameObject go)
+    private static DudeGraphics Dude(GameObject go)
     {
         go.AddComponent<MeshRenderer>();
         DudeGraphics d = go.AddComponent<DudeGraphics>();

@@ -64,6 +64,8 @@ public class MatchTests
         Play.Start("Ixrelor");
         Ocean ocean = Play.Find<Ocean>("Ocean");
         GameObject.Find("Player").transform.position = new Vector3(0, Levels.Floor(5) + 20, 0);
+        // Passengers stay on their decks, so the sea drowns only decks already emptied.
+        foreach (AIScript npc in LivingPassengers()) npc.MovementCivilized = npc.MovementPanic = 0;
         int[] tolls = { 12, 30, 40, 50, 59, 67, 74, 81, 84 };
         float[] seas = { -450, -280, -280, -80, -80, 120, 120, 320, 320 };
         Host.Run(26.1f);

@@ -37,7 +37,7 @@ namespace UnityEngine
         internal static string pendingLevel;
 
         public static string Level { get; private set; }
-        public static int FrameCount { get; private set; }
+        private static int FrameCount;
         public static bool QuitRequested { get; internal set; }
         public static List<GuiElement> Gui { get; private set; } = new List<GuiElement>();
         public static readonly List<string> Errors = new List<string>();

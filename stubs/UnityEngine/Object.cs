@@ -203,6 +203,6 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public Transform FindChild(string name) { return children.Find(c => c.name == name); }
-        public Matrix4x4 localToWorldMatrix { get { return new Matrix4x4 { translation = position }; } }
+        public Matrix4x4 localToWorldMatrix { get { return new Matrix4x4(); } }
     }
 }
