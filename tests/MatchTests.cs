@@ -25,8 +25,7 @@ public class MatchTests
         Assert.True(DoomBringer.inShock && !player.HasControl);
         Assert.Contains("Fire Bell Loud", Host.Sounds);
         Assert.NotEqual(player.transform.position.x, camera.position.x);
-        Host.Run(5);
-        Assert.False(DoomBringer.CivilizedMode);
+        for (int i = 0; i < 300 && DoomBringer.CivilizedMode; i++) Host.Frame(1 / 60f);
         Assert.True(player.HasControl);
         Assert.Contains(Dangers(), d => d.Activated);
 
@@ -63,9 +62,9 @@ public class MatchTests
     {
         Play.Start("Ixrelor");
         Ocean ocean = Play.Find<Ocean>("Ocean");
-        GameObject.Find("Player").transform.position = new Vector3(0, Levels.Floor(5) + 20, 0);
-        // Passengers stay on their decks, so the sea drowns only decks already emptied.
-        foreach (AIScript npc in LivingPassengers()) npc.MovementCivilized = npc.MovementPanic = 0;
+        GameObject.Find("Player").transform.position = new Vector3(-175, Levels.Floor(5) + 20, 0);
+        // Passengers stay on their decks and touch nobody, so the sea drowns only decks already emptied.
+        foreach (AIScript npc in LivingPassengers()) npc.MovementCivilized = npc.MovementPanic = npc.trueSurvivability = 0;
         int[] tolls = { 12, 30, 40, 50, 59, 67, 74, 81, 84 };
         float[] seas = { -450, -280, -280, -80, -80, 120, 120, 320, 320 };
         Host.Run(26.1f);

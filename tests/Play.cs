@@ -10,6 +10,7 @@ public static class Play
         Levels.Register();
         Host.Reset(7);
         DoomBringer.CivilizedMode = false;
+        DoomBringer.RouteToPlayerChance = 0;
         NewMenu.ContinueGame = false;
         CharSelect.selectedSeed = -1;
         HighscoreList.Highscores.Clear();

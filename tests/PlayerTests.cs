@@ -181,19 +181,21 @@ public class PlayerTests
         Host.Frame(1 / 60f);
         Assert.Contains(Host.Gui, e => e.Text == "crosshair");
         AIScript target = InFront(npcs, 100);
-        Place(npcs[6], target.transform.position + new Vector3(30, 0, 0));
-        Place(npcs[8], target.transform.position + new Vector3(-60, 0, 0));
+        // Two of the target's deck who can't lynch, so the mob starts no lynch of its own.
+        AIScript[] mob = System.Array.FindAll(npcs, n => n != target && n.myDeck == target.myDeck && n.myType != Avatar.AbilityType.Lyncher);
+        Place(mob[0], target.transform.position + new Vector3(30, 0, 0));
+        Place(mob[1], target.transform.position + new Vector3(-60, 0, 0));
         Host.Run(0.1f);
         Hold("Lynch", 0.05f);
         Assert.Equal("Get him!", player.text.text);
         Assert.True(target.text.isLynched);
         Assert.Contains("Reload", Host.Sounds);
         Assert.Contains(Host.Gui, e => e.Text == "lynch");
-        Assert.True(npcs[6].isLynching && npcs[6].toFollow == target);
-        Assert.True(npcs[8].isLynching);
+        Assert.True(mob[0].isLynching && mob[0].toFollow == target);
+        Assert.True(mob[1].isLynching);
         Assert.DoesNotContain(npcs, n => n.isLynching && n.toFollow == target && n.myDeck != target.myDeck);
         Host.Run(3);
-        Assert.False(target.text.isLynched || npcs[6].isLynching);
+        Assert.False(target.text.isLynched || mob[0].isLynching);
         Assert.Equal("", player.text.text);
     }
 
