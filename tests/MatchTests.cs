@@ -9,7 +9,7 @@ public class MatchTests
 
     private static List<Danger> Dangers() { return new List<Danger>((Danger[])Object.FindObjectsOfType(typeof(Danger))); }
 
-    private static List<AIScript> LivingPassengers() { return new List<AIScript>((AIScript[])Object.FindObjectsOfType(typeof(AIScript))).FindAll(a => !a.IsDead); }
+    public static List<AIScript> LivingPassengers() { return new List<AIScript>((AIScript[])Object.FindObjectsOfType(typeof(AIScript))).FindAll(a => !a.IsDead); }
 
     [Fact]
     public void RoundsShockDisasterAllClearRisingSeaAndGameOver()
@@ -145,6 +145,7 @@ public class HazardTests
     public void SeaRisesToItsTargetThenDrownsWhoIsInIt()
     {
         Play.Start("Ixrelor");
+        foreach (AIScript npc in MatchTests.LivingPassengers()) npc.MovementCivilized = 0;
         Host.Run(0.1f);
         Ocean ocean = Play.Find<Ocean>("Ocean");
         ocean.TargetHeight = -285;
