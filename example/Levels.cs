@@ -179,7 +179,6 @@ public static class Levels
         feedback.AddComponent<TimeDestroyComponent>().Seconds = 1;
         Host.Prefab(feedback);
 
-        var stairs = new Stairs[5];
         for (int i = 0; i < 5; i++)
         {
             float y = Floor(i + 1);

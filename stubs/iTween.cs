@@ -57,12 +57,7 @@ public class iTween : MonoBehaviour
     }
 
     /// <summary>Fades the target's GUITexture colour to "alpha".</summary>
-    public static void FadeTo(GameObject target, Hashtable args)
-    {
-        GUITexture texture = target.guiTexture;
-        float from = texture.color.a, to = Number(args, "alpha", 0);
-        Run(target, "fade", Number(args, "time", 1), Ease(args), k => SetAlpha(texture, from + (to - from) * k), null);
-    }
+    public static void FadeTo(GameObject target, Hashtable args) { Fade(target.guiTexture, Number(args, "alpha", 0), args, null); }
 
     /// <summary>Brings the target's AudioSource to volume; the pitch is not modelled.</summary>
     public static void AudioTo(GameObject target, float volume, float pitch, float time)
@@ -104,14 +99,19 @@ public class iTween : MonoBehaviour
     /// <summary>Fades the camera fade to "amount", then sends "oncomplete" to "oncompletetarget".</summary>
     public static void CameraFadeTo(Hashtable args)
     {
-        GUITexture texture = cameraFade;
-        float from = texture.color.a, to = Number(args, "amount", 1);
         var target = args["oncompletetarget"] as GameObject;
         string oncomplete = args["oncomplete"] as string;
-        Run(texture.gameObject, "fade", Number(args, "time", 1), Ease(args), k => SetAlpha(texture, from + (to - from) * k), () =>
+        Fade(cameraFade, Number(args, "amount", 1), args, () =>
         {
             if (target != null && oncomplete != null) target.SendMessage(oncomplete);
         });
+    }
+
+    /// <summary>Eases the texture's alpha to "to" over the args' time and ease.</summary>
+    private static void Fade(GUITexture texture, float to, Hashtable args, Action done)
+    {
+        float from = texture.color.a;
+        Run(texture.gameObject, "fade", Number(args, "time", 1), Ease(args), k => SetAlpha(texture, from + (to - from) * k), done);
     }
 
     /// <summary>Steps current toward target by speed·deltaTime of the gap.</summary>
