@@ -376,7 +376,7 @@ public class AIScript : Avatar
 			{
 				if(!explored.Contains(newStairs) && newStairs != endpoint)
 				{
-					options.Add(new Route(newStairs,currentRoute.staircaseSequence));
+					options.Add(new Route(newStairs,currentRoute.staircaseSequence,currentRoute.distance));
 				}
 			}
 			// The last stair of each expanded route is never expanded again.
@@ -406,11 +406,11 @@ public class AIScript : Avatar
 			startPosition = startPos;
 			distance = Vector2.Distance(startPos, new Vector2(startNode.transform.position.x, startNode.transform.position.y));
 		}
-		public Route(Stairs newNode, List<Stairs> oldRoute)
+		public Route(Stairs newNode, List<Stairs> oldRoute, float oldDistance)
 		{
 			Vector3 oldPos = oldRoute.FindLast(s=>true).transform.position;
 			Vector3 newPos = newNode.transform.position;
-			distance+=Vector3.Distance(oldPos, newPos);
+			distance = oldDistance + Vector3.Distance(oldPos, newPos);
 			
 			staircaseSequence = new List<Stairs>();
 			staircaseSequence.AddRange(oldRoute);

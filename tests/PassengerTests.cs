@@ -34,6 +34,22 @@ public class PassengerTests
     }
 
     [Fact]
+    public void OfRoutesWithAsManyStairsTheOneWithTheShortestWholeWalkWins()
+    {
+        AIScript npc = null;
+        Play.Start("Ixrelor", () =>
+        {
+            BaitOnly(3, 0);
+            npc = npcs[5 * 18 - 1];
+            npc.transform.position = new Vector3(-420, npc.transform.position.y, 0);
+        });
+        GameObject deck4 = GameObject.Find("Deck4");
+        for (int i = 0; i < 600 && npc.myDeck != deck4; i++) Host.Frame(1 / 60f);
+        Assert.Equal(deck4, npc.myDeck);
+        Assert.Equal(-420, npc.transform.position.x, 0);
+    }
+
+    [Fact]
     public void PassengersStopBeforeAnActiveHazardAndGoOnWhenItStops()
     {
         Play.Start("Ixrelor", () => BaitOnly(2, 300));
