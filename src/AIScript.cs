@@ -382,8 +382,8 @@ public class AIScript : Avatar
 			// The last stair of each expanded route is never expanded again.
 			explored.Add(currentRoute.staircaseSequence[currentRoute.staircaseSequence.Count-1]);
 		}
-		// An empty route when endDeck cannot be reached.
-		return new Route();
+		// The closest route found, or an empty route when endDeck cannot be reached.
+		return closest != null ? closest : new Route();
 	}
 
 	bool IsDeckAViableOption(GameObject deck)

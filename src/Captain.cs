@@ -51,8 +51,8 @@ public class Captain : MonoBehaviour {
 	
 	void OnGUI()
 	{
-		GUI.depth = 0;
 		var previousDepth = GUI.depth;
+		GUI.depth = 0;
 		
 		if (!text.Equals(string.Empty))
 		{

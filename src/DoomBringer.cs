@@ -558,7 +558,7 @@ public class DoomBringer : MonoBehaviour
 		if(ocean.transform.position.y < deck5.transform.position.y)
 		{	
 			ActivateDangersPerDeck(deck5, "Fire", 1);
-			ActivateDangersPerDeck(deck4, "FireRoof", 2);
+			ActivateDangersPerDeck(deck5, "FireRoof", 2);
 		}
 	}
 	
@@ -580,7 +580,7 @@ public class DoomBringer : MonoBehaviour
 		if(ocean.transform.position.y < deck5.transform.position.y)
 		{	
 			ActivateDangersPerDeck(deck5, "Fire", 2);
-			ActivateDangersPerDeck(deck4, "FireRoof", 2);
+			ActivateDangersPerDeck(deck5, "FireRoof", 2);
 		}
 	}
 

@@ -20,9 +20,10 @@ public class NavigationMap : MonoBehaviour
         foreach (GameObject stairGo in stairGos)
         {
             Stairs stair = stairGo.GetComponent<Stairs>();
-            // Casts down from each stair to find the deck it stands on; only the first Deck hit
+            // Casts down from each stair to find the deck it stands on; only the nearest Deck hit
             // counts.
             RaycastHit[] hitGos = Physics.SphereCastAll(stair.transform.position, 5, Vector3.down, 64);
+            Array.Sort(hitGos, (a, b) => a.distance.CompareTo(b.distance));
             for (int j = 0; j < hitGos.Length; j++)
             {
                 if (hitGos[j].collider.gameObject.CompareTag("Deck"))

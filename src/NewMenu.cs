@@ -86,7 +86,8 @@ public class NewMenu : MonoBehaviour
         MainMenu,
         Start,
         Ready,
-        Credits
+        Credits,
+        Loading
     }
 
     void OnGUI()
@@ -258,6 +259,8 @@ public class NewMenu : MonoBehaviour
 
     private void StartZEGAME()
     {
+        // No menu button acts while the game loads.
+        state = State.Loading;
         iTween.AudioTo(this.gameObject, 0, 1, 0.4f);
         // LoadGame runs when the fade to black finishes, one second later.
         iTween.CameraFadeTo(iTween.Hash("amount", 1.0f, "time", 1, "oncomplete", "LoadGame",
@@ -355,8 +358,8 @@ public class NewMenu : MonoBehaviour
     private void GotoCredits()
     {
         state = State.Credits;
-        // Always tweens size from secondCamera's value, whichever view was showing.
-        MoveCamera(secondCamera, creditsCamera, TransitionTime * 2);
+        // Credits open from the main menu, so the size tweens from firstCamera's value.
+        MoveCamera(firstCamera, creditsCamera, TransitionTime * 2);
         if (startAlpha > 0)
         {
             iTween.ValueTo(Camera.main.gameObject, iTween.Hash("from", startAlpha, "to", 0f,

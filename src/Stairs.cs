@@ -10,9 +10,10 @@ public class Stairs : VisualTrigger
 	
 	private void Start()
 	{
-		// Looks up to 64 units below for the first collider tagged Deck; if none is hit, myDeck
+		// Looks up to 64 units below for the nearest collider tagged Deck; if none is hit, myDeck
 		// keeps its inspector value.
 		RaycastHit[] hits = Physics.SphereCastAll(transform.position, 6.4f, Vector3.down, 64.0f);
+		System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 		for (int i = 0; i < hits.Length; i++)
 		{
 			GameObject obj = hits[i].collider.gameObject;

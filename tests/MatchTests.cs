@@ -100,7 +100,7 @@ public class MatchTests
         GameObject.Find("Ocean").transform.position = new Vector3(0, -200, 0);
         doom.ActivateFire1();
         Assert.False(DangerOn("Deck1", "Fire").Activated);
-        Assert.True(DangerOn("Deck2", "Fire").Activated && DangerOn("Deck5", "Fire").Activated);
+        Assert.True(DangerOn("Deck2", "Fire").Activated && DangerOn("Deck5", "Fire").Activated && DangerOn("Deck5", "FireRoof").Activated);
         doom.DeactivateEverything();
         Assert.DoesNotContain(Dangers(), d => d.Activated);
         doom.ActivateSteamLeak2();

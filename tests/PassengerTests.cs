@@ -50,6 +50,33 @@ public class PassengerTests
     }
 
     [Fact]
+    public void APassengerTakesTheOnlyStairsDownToADeadEndDeck()
+    {
+        AIScript npc = null;
+        Play.Start("Ixrelor", () =>
+        {
+            BaitOnly(1, 0);
+            // Decks 1 and 2 are cut off from the rest, so no longer route follows the one that reaches deck 1.
+            GameObject.Find("Stairs2up").tag = GameObject.Find("Stairs3down").tag = "Untagged";
+            npc = npcs[2 * 18 - 1];
+        });
+        GameObject deck1 = GameObject.Find("Deck1");
+        for (int i = 0; i < 900 && npc.myDeck != deck1; i++) Host.Frame(1 / 60f);
+        Assert.Equal(deck1, npc.myDeck);
+    }
+
+    [Fact]
+    public void StairsStandOnTheNearestDeckBelowThem()
+    {
+        // Deck 1, raised to 50 below deck 2, lies in the downward sweep of deck 2's stairs too.
+        Play.Start("Ixrelor", () => GameObject.Find("Deck1").transform.position = new Vector3(0, Levels.Floor(2) - 50, 0));
+        GameObject deck2 = GameObject.Find("Deck2");
+        Stairs stairs = Play.Find<Stairs>("Stairs2down");
+        Assert.Equal(deck2, stairs.myDeck);
+        Assert.Contains(NavigationMap.decks, d => d.realDeck == deck2 && d.stairs.Contains(stairs));
+    }
+
+    [Fact]
     public void PassengersStopBeforeAnActiveHazardAndGoOnWhenItStops()
     {
         Play.Start("Ixrelor", () => BaitOnly(2, 300));
