@@ -155,7 +155,7 @@ public class AIText : MonoBehaviour
 			gameObject.GetComponent<AIScript>().myType = (Avatar.AbilityType)System.Enum.GetValues(typeof(Avatar.AbilityType)).GetValue(rndInt);
 			break;
 		}
-		GetComponent<Avatar>().naaaam = name;
+		GetComponent<Avatar>().characterName = name;
 	}
 	
 	// Update is called once per frame

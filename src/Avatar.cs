@@ -16,7 +16,7 @@ public class Avatar : MonoBehaviour
 	private const float TripAngle = 89;
 	private const float Gravity = -800.0f;
 	
-	public string naaaam; //for highscore purposes
+	public string characterName; //for highscore purposes
 	public static int NumAlive {get; set;}
 	
 	public bool isGrounded {get{return controller.isGrounded;}}
@@ -390,7 +390,7 @@ public class Avatar : MonoBehaviour
 		}
 
         // Gravity accumulates every frame even when grounded; the controller's Move clamps it and
-        // line 391 reads the clamped value back, which keeps isGrounded reporting true.
+        // the velocity read back below is the clamped one, which keeps isGrounded true.
         verticalSpeed += Avatar.Gravity * Time.deltaTime;
 		
 		if(HasControl && AllowMovement && isJumping && JumpPossible && controller.isGrounded)
@@ -590,7 +590,7 @@ public class Avatar : MonoBehaviour
             
             AllowMovement = false;
             
-            float angleInRadians = 3.14159265f/180.0f * ThrowMinAngle;
+            float angleInRadians = Mathf.PI/180.0f * ThrowMinAngle;
             Vector3 throwDirection = new Vector3((float)Math.Cos(angleInRadians) * FacingDirection.x, (float)Math.Sin(angleInRadians), 0);
             
             // Turn our avatar progressively
@@ -605,12 +605,12 @@ public class Avatar : MonoBehaviour
                 // above so you cannot aim down.
                 if(Math.Abs(vertical) > 0.1 && Math.Abs(horizontal) > 0.1)
                 {
-                    angleInRadians = 3.14159265f/180.0f * ThrowMaxAngle;
+                    angleInRadians = Mathf.PI/180.0f * ThrowMaxAngle;
                     throwDirection = new Vector3((float)Math.Cos(angleInRadians) * horizontal, (float)Math.Sin(angleInRadians), 0);
                 }
                 else if(Math.Abs(vertical) < 0.1 && Math.Abs(horizontal) > 0.1)
                 {
-                    angleInRadians = 3.14159265f/180.0f * ThrowMinAngle;
+                    angleInRadians = Mathf.PI/180.0f * ThrowMinAngle;
                     throwDirection = new Vector3((float)Math.Cos(angleInRadians) * horizontal, (float)Math.Sin(angleInRadians), 0);
                 }
                 else if(Math.Abs(vertical) > 0.1)
@@ -675,7 +675,7 @@ public class Avatar : MonoBehaviour
             foreach(RaycastHit hit in hits)
             {
                 Avatar avatar = hit.collider.GetComponent<Avatar>();
-                if(avatar == null || avatar.IsInvulnerable || friends.Contains(avatar) || avatar.Tripped || (Avatar)avatar == this)
+                if(avatar == null || avatar.IsInvulnerable || friends.Contains(avatar) || avatar.Tripped || avatar == this)
                 {
                     continue;
                 }
@@ -885,12 +885,12 @@ public class Avatar : MonoBehaviour
 				}
 			}
 
-            float delay1 = LynchDuration;
-            // Wait untill lynchDelay ran out, or avatar dies
-			while(delay1 > 0 && (!lynchedAvatar.IsDead && !DoomBringer.CivilizedMode))
+            float delay = LynchDuration;
+            // Wait until the lynch delay runs out, or the avatar dies
+			while(delay > 0 && (!lynchedAvatar.IsDead && !DoomBringer.CivilizedMode))
 			{
 				yield return null;
-				delay1 -= Time.deltaTime;
+				delay -= Time.deltaTime;
 			}
 			
 			GetComponent<TextGUIScript>().text = string.Empty;
@@ -1008,7 +1008,7 @@ public class Avatar : MonoBehaviour
     /// </summary>
     private Vector3 GetAngleDirection(float angleInDegrees)
     {
-        float angleInRadians = 3.14159265f/180.0f * angleInDegrees;
+        float angleInRadians = Mathf.PI/180.0f * angleInDegrees;
         return new Vector3(FacingDirection.x * (float)Math.Cos(angleInRadians), (float)Math.Sin(angleInRadians), 0);
     }
     
@@ -1025,7 +1025,7 @@ public class Avatar : MonoBehaviour
         
         Charging = true;
         
-        // The speed multiplier is undone after the loop; every exit path must reach line 1020 or
+        // The speed multiplier is undone after the loop; every exit path must reach that undo or
         // the boost stays.
         MovementSpeedHorizontal *= ChargeSpeedMultiplier;
 
@@ -1200,13 +1200,13 @@ public class Avatar : MonoBehaviour
 
             StartCoroutine(DoKill());
 
-            string f = isPlayer ? "YOU!!" : naaaam;
+            string highscoreName = isPlayer ? "YOU!!" : characterName;
 
             if(GetComponent<TextGUIScript>() != null)
             {
                 // Only avatars with a TextGUIScript go into the high-score list; the player's
                 // entry index is taken right after adding.
-                HighscoreList.Highscores.Add(f);
+                HighscoreList.Highscores.Add(highscoreName);
             }
 
             if(isPlayer)
@@ -1214,7 +1214,7 @@ public class Avatar : MonoBehaviour
                 HighscoreList.PlayerDiePosition = HighscoreList.Highscores.Count - 1;
             }
 
-            if(naaaam == "Skipper Dorn")
+            if(characterName == "Skipper Dorn")
             {
                 Captain.captainIsAlive = false;
             }

@@ -29,7 +29,7 @@ public class MatchTests
         Assert.True(player.HasControl);
         Assert.Contains(Dangers(), d => d.Activated);
 
-        LivingPassengers()[0].naaaam = "Skipper Dorn";
+        LivingPassengers()[0].characterName = "Skipper Dorn";
         foreach (AIScript npc in LivingPassengers()) if (Avatar.NumDead < 12) npc.Kill();
         Host.Run(0.5f);
         Assert.True(DoomBringer.CivilizedMode);

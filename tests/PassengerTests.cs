@@ -154,7 +154,7 @@ public class DialogTextTests
             npc = (AIScript)Object.FindObjectsOfType(typeof(AIScript))[0];
             npc.GetComponentInChildren<DudeGraphics>().Seed = 6291462;
         });
-        Assert.Equal("Martha Kettleworth", npc.naaaam);
+        Assert.Equal("Martha Kettleworth", npc.characterName);
         Assert.Equal("Martha Kettleworth", npc.name);
         Assert.Equal(Avatar.AbilityType.Charger, npc.myType);
         Assert.Equal(0.8f, npc.trueSurvivability);
@@ -179,7 +179,7 @@ public class DialogTextTests
     public void PassengersDrawEachRecordOnceBeforeAnyRepeats()
     {
         Play.Start("Ixrelor");
-        var names = System.Array.ConvertAll((AIScript[])Object.FindObjectsOfType(typeof(AIScript)), npc => npc.naaaam);
+        var names = System.Array.ConvertAll((AIScript[])Object.FindObjectsOfType(typeof(AIScript)), npc => npc.characterName);
         // The shared pool may start part-used: after the first few draws each run of sixteen is every record once.
         Assert.Contains(Enumerable.Range(0, 16), first => Runs(names, first).All(run => run.Distinct().Count() == run.Length));
     }
