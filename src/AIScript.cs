@@ -96,7 +96,7 @@ public class AIScript : Avatar
 		if(!idle)
 		{	
 			// Touching something at the sides makes the passenger jump over it.
-			if(((int)collisionFlags & (int)CollisionFlags.Sides) != 0)
+			if((collisionFlags & CollisionFlags.Sides) != 0)
 			{
 				isJumping = true;
 			}
@@ -155,8 +155,8 @@ public class AIScript : Avatar
 		RaycastHit[] hits = Physics.RaycastAll(transform.position, inputMovement, 40f, 1<<(int)LayerList.TRIGGER);
 		foreach(RaycastHit hit in hits)
 		{
-			Danger pr = hit.collider.gameObject.GetComponent<Danger>();
-			if(pr!=null && pr.Activated)
+			Danger danger = hit.collider.gameObject.GetComponent<Danger>();
+			if(danger!=null && danger.Activated)
 			{
 				inputMovement = Vector3.zero;
 				shouldPickNewRoute = true;

@@ -137,7 +137,7 @@ public class NewMenu : MonoBehaviour
         if (GUI.Button(new Rect(pos.x - 100, pos.y - 60, 200, 30),
             "Start") == true)
         {
-            if ((int)state == (int)State.MainMenu)
+            if (state == State.MainMenu)
             {
                 GotoStart(firstCamera);
             }
@@ -145,7 +145,7 @@ public class NewMenu : MonoBehaviour
         if (GUI.Button(new Rect(pos.x - 100, pos.y - 20, 200, 30),
             "Credits") == true)
         {
-            if ((int)state == (int)State.MainMenu)
+            if (state == State.MainMenu)
             {
                 GotoCredits();
             }
@@ -167,7 +167,7 @@ public class NewMenu : MonoBehaviour
         insideStartTex = false;
         if (AbilityButton(new Rect(pos.x - 100, pos.y - 45, 200, 30), Avatar.AbilityType.Thrower))
         {
-            if ((int)state == (int)State.Start)
+            if (state == State.Start)
             {
                 GotoReady(Avatar.AbilityType.Thrower);
             }
@@ -175,7 +175,7 @@ public class NewMenu : MonoBehaviour
 
         if (AbilityButton(new Rect(pos.x - 100, pos.y - 5, 200, 30), Avatar.AbilityType.Charger))
         {
-            if ((int)state == (int)State.Start)
+            if (state == State.Start)
             {
                 GotoReady(Avatar.AbilityType.Charger);
             }
@@ -183,7 +183,7 @@ public class NewMenu : MonoBehaviour
 
         if (AbilityButton(new Rect(pos.x - 100, pos.y + 35, 200, 30), Avatar.AbilityType.Lyncher))
         {
-            if ((int)state == (int)State.Start)
+            if (state == State.Start)
             {
                 GotoReady(Avatar.AbilityType.Lyncher);
             }
@@ -200,7 +200,7 @@ public class NewMenu : MonoBehaviour
         if (GUI.Button(new Rect(pos.x - 100, pos.y + 125, 200, 30),
             "Back") == true)
         {
-            if ((int)state == (int)State.Start)
+            if (state == State.Start)
             {
                 GotoMain(secondCamera);
             }
@@ -241,7 +241,7 @@ public class NewMenu : MonoBehaviour
         if (GUI.Button(new Rect(pos.x - 100, pos.y - 25, 200, 50),
                     "Play") == true)
         {
-            if ((int)state == (int)State.Ready)
+            if (state == State.Ready)
             {
                 StartZEGAME();
             }
@@ -250,7 +250,7 @@ public class NewMenu : MonoBehaviour
         if (GUI.Button(new Rect(pos.x - 75, pos.y + 35, 150, 30),
                     "Back") == true)
         {
-            if ((int)state == (int)State.Ready)
+            if (state == State.Ready)
             {
                 GotoStart(thirdCamera);
             }
