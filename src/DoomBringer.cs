@@ -70,14 +70,14 @@ public class DoomBringer : MonoBehaviour
 	
 	IEnumerator CheckGameOver()
 	{
-		var playerAvater = player.GetComponent<Avatar>();
+		var playerAvatar = player.GetComponent<Avatar>();
 		// Polls every frame until the player dies, then waits for the death animation and fade
 		// before ending the game.
-		while (!playerAvater.IsDead)
+		while (!playerAvatar.IsDead)
 		{
 			yield return null;
 		}
-		yield return new WaitForSeconds(playerAvater.DeathFadeTime + playerAvater.DeathTime);
+		yield return new WaitForSeconds(playerAvatar.DeathFadeTime + playerAvatar.DeathTime);
 		GameOver();
 	}
 	
@@ -653,36 +653,35 @@ public class DoomBringer : MonoBehaviour
 	/// Activates up to count randomly chosen direct children with the given tag. If fewer match,
 	/// all of them are activated; if none match, nothing happens.
 	/// </summary>
-	public void ActivateDangersPerDeck (GameObject obj, string tag, int count)
+	public void ActivateDangersPerDeck (GameObject deck, string tag, int count)
 	{
-		var peasents = new System.Collections.Generic.List<GameObject>();
+		var dangers = new System.Collections.Generic.List<GameObject>();
 		
-		for (int i = 0; i < obj.transform.childCount; i++)
+		for (int i = 0; i < deck.transform.childCount; i++)
 		{
-			var peasent = obj.transform.GetChild(i).gameObject;
-			if (peasent.tag == tag)
+			var child = deck.transform.GetChild(i).gameObject;
+			if (child.tag == tag)
 			{
-				peasents.Add(peasent);
+				dangers.Add(child);
 			}
 		}
 		
-		while (count > 0 && peasents.Count > 0)
+		while (count > 0 && dangers.Count > 0)
 		{
-			var index = Random.Range(0, peasents.Count);
-			var peasent = peasents[index];
+			var index = Random.Range(0, dangers.Count);
+			var danger = dangers[index];
 			
 			// SendMessage requires a receiver, so every object with this tag needs an Activate
 			// method.
-			peasent.SendMessage("Activate");
+			danger.SendMessage("Activate");
 			// Removing the chosen child prevents the same danger from being picked twice.
-			peasents.RemoveAt(index);
+			dangers.RemoveAt(index);
 			count--;
 		}
 	}
 
 	public void Drown()
 	{
-		var ocean = this.ocean.GetComponent<Ocean>();
 		ocean.DrownAvatars();
 	}
 	
