@@ -69,8 +69,8 @@ public class DudeGraphics : MonoBehaviour
         int mask = (1 << bits) - 1;
 
         // Clears the field first so old bits do not survive the OR below.
-        this.Seed &= ~(mask << (offset & 31));
-        this.Seed |= ((val & mask) << (offset & 31));
+        this.Seed &= ~(mask << offset);
+        this.Seed |= ((val & mask) << offset);
     }
 
     // Use this for initialization
@@ -99,7 +99,7 @@ public class DudeGraphics : MonoBehaviour
         // Every part texture must also be 64x64, since AddTexture reads 4096 pixels from each.
         const int pixelsInTexture = 4096;
         Color[] colors = new Color[pixelsInTexture];
-        for (int i = 0; i < 4096; i++)
+        for (int i = 0; i < pixelsInTexture; i++)
         {
             colors[i] = new Color(0, 0, 0, 0);
         }
@@ -206,8 +206,7 @@ public class DudeGraphics : MonoBehaviour
         // On this day the hat is forced to none regardless of sex.
         if (now.Month == 09 && now.Day == 19)
         {
-            //none
-            Hat = 0;
+            Hat = none;
         }
     }
 }
