@@ -598,7 +598,7 @@ public class Avatar : MonoBehaviour
             {  
 	            justStepped = true;
                 float horizontal = Input.GetAxis("Horizontal");
-                float vertical = (float)Math.Max(Input.GetAxis("Vertical"), 0.0f);
+                float vertical = Math.Max(Input.GetAxis("Vertical"), 0.0f);
                 
                 // Horizontal plus up gives the steep angle, horizontal alone the shallow one, and
                 // up alone a normalized mostly-vertical direction; vertical is clamped to 0 or
